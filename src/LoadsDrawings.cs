@@ -161,6 +161,20 @@ namespace CS_Loads_On_Drawings_DR006
         }
 
         /// <summary>
+        /// draw the loads on each view of the current drawing's sheet
+        /// </summary>
+        /// <param name="worker">used to update the progress bar on the datasheet</param>
+        public void InitializeView(BackgroundWorker worker)
+        {
+            DrawingObjectEnumerator views = currentDrawing.GetSheet().GetAllViews();
+            while (views.MoveNext())
+            {
+                if (views.Current is View)
+                    InitializeViewImplementation(views.Current as View, worker);
+            }
+        }
+
+        /// <summary>
         /// Main function, directs the application, picks pick, creates list of all loads that apply in the current view
         /// background worker will update progress bar for start of large view selection, get list of loads from view selection
         /// function: GetVMainLoads()
@@ -191,10 +205,12 @@ namespace CS_Loads_On_Drawings_DR006
             if (vMainLoads != null && vMainLoads.Count > 0)
             {
                 // Marks are only added while the temporary settings file is in place. If it cannot
-                // be written, the view is left unchanged, but the work plane is not put back on
-                // this path.
+                // be written, the view is left unchanged and the work plane is put back.
                 if (!CreateBackupModel())
+                {
+                    workPlaneHandler.SetCurrentTransformationPlane(tempCoordinateSystem);
                     return;
+                }
 
                 CheckForLoadsNInitView(vw, maxProgressBarValue, worker);
 
@@ -844,7 +860,6 @@ namespace CS_Loads_On_Drawings_DR006
         {
             //
             // Select all the Line types on the drawing
-            string outValue = "";
             List<DrawingObject> deleteObjects = new List<DrawingObject>();
 
             int viewCount;
@@ -859,11 +874,11 @@ namespace CS_Loads_On_Drawings_DR006
             // not changed while it is being enumerated.
             while (drawObjectEnum.MoveNext())
             {
+                // Each object is judged by its own user property.
+                string outValue = "";
                 if (drawObjectEnum.Current is Line) //lines were created by this program
                 {
                     Line line = drawObjectEnum.Current as Line;
-                    // outValue is shared across objects, so an object whose read leaves it
-                    // unchanged keeps the previous value.
                     line.GetUserProperty(UDAKeyName, ref outValue);
                     if (UDAValueName.Equals(outValue))
                         deleteObjects.Add(line);
