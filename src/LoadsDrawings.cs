@@ -132,7 +132,7 @@ namespace CS_Loads_On_Drawings_DR006
         private const string MODEL_SBL_FILE_NAME = "standard.sbl";
         private const string MODEL_BACKUP_SBL_FILE_NAME = "standard.sbl_csdr006backup";
 
-        private int backupSBLCounter = 0;                   //!< used to track the progress bar value
+        private int progressBarCounter = 0;                 //!< used to track the progress bar value
         /// <summary>
         /// Every mark this class inserts gets this key and value. Deletion only removes items that
         /// carry both.
@@ -240,8 +240,8 @@ namespace CS_Loads_On_Drawings_DR006
             // including loads hidden in the view.
             mo = model.GetModelObjectSelector().GetObjectsByBoundingBox(aabb.MinPoint, aabb.MaxPoint);
             mo.SelectInstances = false;
-            int backupValue;
-            int tempMaxValue = backupSBLCounter;
+            int progressValue;
+            int tempMaxValue = progressBarCounter;
             int selectedSize = mo.GetSize();
             if (mo != null)
             {
@@ -268,9 +268,9 @@ namespace CS_Loads_On_Drawings_DR006
                     }
                     // cnt is zero based, so the last report is slightly below the maximum. The
                     // offset carries on from where the previous stage left the bar.
-                    backupValue = (int)(((double)cnt / ((double)selectedSize)) * updateMaxValue);
-                    backupSBLCounter = backupValue + tempMaxValue;
-                    worker.ReportProgress(backupSBLCounter);        // update the progress bar with the value for the current view
+                    progressValue = (int)(((double)cnt / ((double)selectedSize)) * updateMaxValue);
+                    progressBarCounter = progressValue + tempMaxValue;
+                    worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                     cnt++;
                 }
             }
@@ -288,15 +288,15 @@ namespace CS_Loads_On_Drawings_DR006
             double viewScale;
             string stringAttribute;
 
-            backupSBLCounter = listCnt;
+            progressBarCounter = listCnt;
             viewScale = vw.Attributes.Scale; // get the current view scale
             //
             // Get the lines/polygons and point loads
             GetViewObjectsNDelete(vw.GetAllObjects(), updateMaxValue, worker);
             // The counters are reset after deletion, so the drawing pass starts the bar again from
             // zero.
-            backupSBLCounter = listCnt = 0;
-            int tempBackupSBLCounter = backupSBLCounter;
+            progressBarCounter = listCnt = 0;
+            int tempProgressBarCounter = progressBarCounter;
             int vMainLoadCnt = vMainLoads.Count; //for progress bar, get size of loads to process in this view
             for (int cnt = 0; cnt < vMainLoads.Count; cnt++)
             {
@@ -369,9 +369,9 @@ namespace CS_Loads_On_Drawings_DR006
                         CreateLoadLines_NumberLoad(vw, loadUniform.P1.Z, loadOutline, loadUniform.Group.GroupName); //create the text add new value
                 }
                 //this updates progress bar, ensuring loads are paired with proper progress bar
-                int backupValue = (int)(((double)cnt / ((double)vMainLoadCnt)) * updateMaxValue);
-                backupSBLCounter = backupValue + tempBackupSBLCounter;
-                worker.ReportProgress(backupSBLCounter);        // update the progress bar with the value for the current view
+                int progressValue = (int)(((double)cnt / ((double)vMainLoadCnt)) * updateMaxValue);
+                progressBarCounter = progressValue + tempProgressBarCounter;
+                worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
             }
             // Setting 0 and then half before the commit shows progress while the commit, which can
             // take a while, is running.
@@ -866,7 +866,7 @@ namespace CS_Loads_On_Drawings_DR006
             // The total is taken before enumerating, so the progress fraction stays fixed while
             // objects are found.
             int numOfObjects = drawObjectEnum.GetSize(); //have a copy, of the total, since it will change as objects are deleted
-            int tempBackupSBLCounter = backupSBLCounter;
+            int tempProgressBarCounter = progressBarCounter;
             int cnt = 0;
             drawObjectEnum.SelectInstances = false; // Turn off selecting the instances.
 
@@ -907,22 +907,22 @@ namespace CS_Loads_On_Drawings_DR006
                 // Progress runs from 0 to updateMaxValue over the objects. Example: 250 of 1000
                 // objects with a maximum of 1000 gives 250.
                 viewCount = (int)(((double)cnt / ((double)numOfObjects)) * updateMaxValue);
-                backupSBLCounter = viewCount + tempBackupSBLCounter;
-                worker.ReportProgress(backupSBLCounter);        // update the progress bar with the value for the current view
+                progressBarCounter = viewCount + tempProgressBarCounter;
+                worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                 cnt++;
             }
             if (deleteObjects != null)
             {
                 cnt = 0;
                 numOfObjects = (int)deleteObjects.Count;
-                backupSBLCounter = viewCount = 0;
-                tempBackupSBLCounter = viewCount;
+                progressBarCounter = viewCount = 0;
+                tempProgressBarCounter = viewCount;
                 foreach (DrawingObject obj in deleteObjects)
                 {
                     obj.Delete();
                     viewCount = (int)(((double)cnt / ((double)numOfObjects)) * updateMaxValue);
-                    backupSBLCounter = viewCount + tempBackupSBLCounter;
-                    worker.ReportProgress(backupSBLCounter);        // update the progress bar with the value for the current view
+                    progressBarCounter = viewCount + tempProgressBarCounter;
+                    worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                     cnt++;
                 }
                 deleteObjects = null;
