@@ -599,9 +599,9 @@ namespace CS_Loads_On_Drawings_DR006
             textAttributes = SetTextAttributes(); // set the text characteristics
 
             // Now create the perpendicular vector.
-            Vector vector_perpendicular = new Vector(loadLine.Position1 - loadLine.Position2);
-            vector_perpendicular.Z = 0;
-            Vector vector_base = new Vector(vector_perpendicular.Y, -vector_perpendicular.X, 0);
+            Vector lineDir = new Vector(loadLine.Position1 - loadLine.Position2);
+            lineDir.Z = 0;
+            Vector vector_base = new Vector(lineDir.Y, -lineDir.X, 0);
             vector_base.Normalize();
 
             textAttributes.PreferredPlacing = PreferredTextPlacingTypes.AlongLinePlacingType();
@@ -723,40 +723,40 @@ namespace CS_Loads_On_Drawings_DR006
         // pt2 and pt3.
         private PointList GetRoofWallEquivalent(PointList loadOutline)
         {
-            Point longestP = loadOutline[0];
+            Point closestP = loadOutline[0];
             Point origin = new Point(0.0, 0.0, 0.0);
 
-            double longestDistance = Distance.PointToPoint(longestP, origin);
-            int longestIdx = 0;
+            double closestDistance = Distance.PointToPoint(closestP, origin);
+            int closestIdx = 0;
             for (int cnt = 1; cnt < loadOutline.Count; cnt++)
             {
-                double temDist = Distance.PointToPoint(loadOutline[cnt], origin);
+                double tempDist = Distance.PointToPoint(loadOutline[cnt], origin);
                 // This keeps the corner closest to the view origin, because the running value is
                 // replaced whenever it is greater than the new distance. On equal distances the
                 // earlier corner stays.
-                if (Compare.GT(longestDistance, temDist))
+                if (Compare.GT(closestDistance, tempDist))
                 {
-                    longestP = loadOutline[cnt];
-                    longestDistance = temDist;
-                    longestIdx = cnt;
+                    closestP = loadOutline[cnt];
+                    closestDistance = tempDist;
+                    closestIdx = cnt;
                 }
             }
 
             PointList pL = new PointList();
-            pL.Add(longestP);
+            pL.Add(closestP);
 
             // Find pt3 in the image above.
             int prevIdx;
-            if (longestIdx == 0)
+            if (closestIdx == 0)
                 prevIdx = loadOutline.Count - 1;
             else
-                prevIdx = longestIdx - 1;
+                prevIdx = closestIdx - 1;
 
             int nextIdx;
-            if (longestIdx == loadOutline.Count - 1)
+            if (closestIdx == loadOutline.Count - 1)
                 nextIdx = 0;
             else
-                nextIdx = longestIdx + 1;
+                nextIdx = closestIdx + 1;
 
             // Of the two neighbours the lower one in Y is taken, and on equal Y the one with the
             // larger X. Together with the chosen corner it gives the edge the label is placed
