@@ -189,7 +189,7 @@ namespace CS_Loads_On_Drawings_DR006
         {
             CoordinateSystem originalViewCS = vw.ViewCoordinateSystem; //orginal coordinate system, so we can change back at end of method
             WorkPlaneHandler workPlaneHandler = model.GetWorkPlaneHandler(); //object used to change model coordinatesystem to view
-            TransformationPlane tempCoordinateSystem = (TransformationPlane)workPlaneHandler.GetCurrentTransformationPlane(); //copy instance of the current model coordinate system so we can change it back at end method
+            TransformationPlane tempCoordinateSystem = workPlaneHandler.GetCurrentTransformationPlane(); //copy instance of the current model coordinate system so we can change it back at end method
 
             // Set the required tranformation plane into view coordinates. 
             // This simplifies the calculations within the drawing, as we are working in 2-D
@@ -235,7 +235,7 @@ namespace CS_Loads_On_Drawings_DR006
             int cnt;
             vw.Select(); //ensure our selection contains all parts withing the view
             cnt = 0;
-            Tekla.Structures.Geometry3d.AABB aabb = vw.RestrictionBox;
+            AABB aabb = vw.RestrictionBox;
             // Loads are taken from the view restriction box, so any load inside the box is drawn,
             // including loads hidden in the view.
             mo = model.GetModelObjectSelector().GetObjectsByBoundingBox(aabb.MinPoint, aabb.MaxPoint);
@@ -257,18 +257,18 @@ namespace CS_Loads_On_Drawings_DR006
                         if (add)
                         {
                             if (mo.Current is LoadPoint)
-                                vMainLoads.Add((Load)(mo.Current as LoadPoint));
+                                vMainLoads.Add(mo.Current as LoadPoint);
                             else if (mo.Current is LoadLine)
-                                vMainLoads.Add((Load)(mo.Current as LoadLine));
+                                vMainLoads.Add(mo.Current as LoadLine);
                             else if (mo.Current is LoadArea)
-                                vMainLoads.Add((Load)(mo.Current as LoadArea));
+                                vMainLoads.Add(mo.Current as LoadArea);
                             else if (mo.Current is LoadUniform)
-                                vMainLoads.Add((Load)(mo.Current as LoadUniform));
+                                vMainLoads.Add(mo.Current as LoadUniform);
                         }
                     }
                     // cnt is zero based, so the last report is slightly below the maximum. The
                     // offset carries on from where the previous stage left the bar.
-                    progressValue = (int)(((double)cnt / ((double)selectedSize)) * updateMaxValue);
+                    progressValue = (int)((double)cnt / selectedSize * updateMaxValue);
                     progressBarCounter = progressValue + tempMaxValue;
                     worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                     cnt++;
@@ -284,18 +284,17 @@ namespace CS_Loads_On_Drawings_DR006
         /// <param name="worker">used to update the progress bar</param>
         private void CheckForLoadsNInitView(View vw, int updateMaxValue, BackgroundWorker worker)
         {
-            int listCnt = 0;
             double viewScale;
             string stringAttribute;
 
-            progressBarCounter = listCnt;
+            progressBarCounter = 0;
             viewScale = vw.Attributes.Scale; // get the current view scale
             //
             // Get the lines/polygons and point loads
             GetViewObjectsNDelete(vw.GetAllObjects(), updateMaxValue, worker);
             // The counters are reset after deletion, so the drawing pass starts the bar again from
             // zero.
-            progressBarCounter = listCnt = 0;
+            progressBarCounter = 0;
             int tempProgressBarCounter = progressBarCounter;
             int vMainLoadCnt = vMainLoads.Count; //for progress bar, get size of loads to process in this view
             for (int cnt = 0; cnt < vMainLoads.Count; cnt++)
@@ -355,10 +354,8 @@ namespace CS_Loads_On_Drawings_DR006
                     vMainLoads[cnt].Select();
                     LoadUniform loadUniform = vMainLoads[cnt] as LoadUniform;
 
-                    ArrayList temp = loadUniform.Polygon.Points;
-
                     PointList loadOutline = new PointList();
-                    foreach (Point x in temp)
+                    foreach (Point x in loadUniform.Polygon.Points)
                     {
                         loadOutline.Add(new Point(x.X, x.Y));
                     }
@@ -369,7 +366,7 @@ namespace CS_Loads_On_Drawings_DR006
                         CreateLoadLines_NumberLoad(vw, loadUniform.P1.Z, loadOutline, loadUniform.Group.GroupName); //create the text add new value
                 }
                 //this updates progress bar, ensuring loads are paired with proper progress bar
-                int progressValue = (int)(((double)cnt / ((double)vMainLoadCnt)) * updateMaxValue);
+                int progressValue = (int)((double)cnt / vMainLoadCnt * updateMaxValue);
                 progressBarCounter = progressValue + tempProgressBarCounter;
                 worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
             }
@@ -397,9 +394,7 @@ namespace CS_Loads_On_Drawings_DR006
             {
                 SymbolInfo symbolInfo = new SymbolInfo(nameSymbolAttributes, numberSymbolAttributes);  // create attributes
                 Symbol.SymbolAttributes symbolAttributes = new Symbol.SymbolAttributes();
-                Symbol.SymbolAttributes SymbolAttrib = symbolAttributes;
-                double defaultSymbolHeight = symbolHeight;
-                SymbolAttrib.Height = defaultSymbolHeight;
+                symbolAttributes.Height = symbolHeight;
 
                 symbolAttributes.Color = GetTeklaColourByComboboxIndex(indexSymbolColor);  // create and draw the point load symbol
                 symbolAttributes.PreferredPlacing = PreferredSymbolPlacingTypes.PointPlacingType();
@@ -488,20 +483,19 @@ namespace CS_Loads_On_Drawings_DR006
             Vector vecDown = new Vector(vecDir.Y, -vecDir.X, 0);
             // The band is offset by half the width on each side, so the full width of the hatched
             // band equals width. Example: width 10 along X gives corners at Y = -5 and Y = +5.
-            Vector vecMove = vecDown * (width / 2);
-            vecDown = vecMove;
+            vecDown = vecDown * (width / 2);
 
             // Draw out the polygon beam projection
-            Point pointHold = new Point(pt1 + (Point)vecDown);
+            Point pointHold = new Point(pt1 + vecDown);
             loadSide.Add(pointHold);
 
-            pointHold = new Point(pt2 + (Point)vecDown);
+            pointHold = new Point(pt2 + vecDown);
             loadSide.Add(pointHold);
 
-            pointHold = new Point(pt2 - (Point)vecDown);
+            pointHold = new Point(pt2 - vecDown);
             loadSide.Add(pointHold);
 
-            pointHold = new Point(pt1 - (Point)vecDown);
+            pointHold = new Point(pt1 - vecDown);
             loadSide.Add(pointHold);
 
             CreateLoadPolygon(vw, loadSide, stringAttribute);
@@ -550,9 +544,7 @@ namespace CS_Loads_On_Drawings_DR006
             // is skipped and gets no label.
             if (Compare.NE(loadValue / 1000, -999))
             {
-                TextAttributes txtAttribute = new TextAttributes();
-                TextAttributes textAttributesInstance = SetTextAttributes();  // set properties of the text
-                txtAttribute = textAttributesInstance;
+                TextAttributes txtAttribute = SetTextAttributes();  // set properties of the text
 
                 string strValue = "";
                 if (addLoadValue == true)
@@ -595,8 +587,7 @@ namespace CS_Loads_On_Drawings_DR006
             else
                 basePoint.Y = insertPoint.Y - (Math.Abs(basePoint.Y - insertPoint.Y) / 2.0);
 
-            TextAttributes textAttributes = new TextAttributes();
-            textAttributes = SetTextAttributes(); // set the text characteristics
+            TextAttributes textAttributes = SetTextAttributes(); // set the text characteristics
 
             // Now create the perpendicular vector.
             Vector lineDir = new Vector(loadLine.Position1 - loadLine.Position2);
@@ -609,7 +600,7 @@ namespace CS_Loads_On_Drawings_DR006
 
             // The label is pushed off the midpoint by one scaled font height plus half the default
             // band width. Example: font height 3, scale 20 and lineWidth 10 give 3 * 20 + 5 = 65.
-            basePoint = basePoint + (Point)(vector_base * ((textAttributes.Font.Height * vw.Attributes.Scale) + (lineWidth / 2.0))); //move point off the load line a little, so text is easier to view
+            basePoint = basePoint + (vector_base * ((textAttributes.Font.Height * vw.Attributes.Scale) + (lineWidth / 2.0))); //move point off the load line a little, so text is easier to view
 
             string tempStringAttribute = "";
             if (addLoadValue)
@@ -906,7 +897,7 @@ namespace CS_Loads_On_Drawings_DR006
                 }
                 // Progress runs from 0 to updateMaxValue over the objects. Example: 250 of 1000
                 // objects with a maximum of 1000 gives 250.
-                viewCount = (int)(((double)cnt / ((double)numOfObjects)) * updateMaxValue);
+                viewCount = (int)((double)cnt / numOfObjects * updateMaxValue);
                 progressBarCounter = viewCount + tempProgressBarCounter;
                 worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                 cnt++;
@@ -914,13 +905,13 @@ namespace CS_Loads_On_Drawings_DR006
             if (deleteObjects != null)
             {
                 cnt = 0;
-                numOfObjects = (int)deleteObjects.Count;
+                numOfObjects = deleteObjects.Count;
                 progressBarCounter = viewCount = 0;
                 tempProgressBarCounter = viewCount;
                 foreach (DrawingObject obj in deleteObjects)
                 {
                     obj.Delete();
-                    viewCount = (int)(((double)cnt / ((double)numOfObjects)) * updateMaxValue);
+                    viewCount = (int)((double)cnt / numOfObjects * updateMaxValue);
                     progressBarCounter = viewCount + tempProgressBarCounter;
                     worker.ReportProgress(progressBarCounter);        // update the progress bar with the value for the current view
                     cnt++;
