@@ -9,7 +9,6 @@ using Tekla.Structures.Drawing.UI;
 using Tekla.Structures.Filtering;
 using Tekla.Structures.Filtering.Categories;
 
-using System.Collections;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
